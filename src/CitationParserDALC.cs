@@ -38,11 +38,11 @@ namespace DAL.ETL
 
         /// <summary>
         /// Builds the insert procedure for one output table. The text fields get fixed varchar
-        /// sizes: 255 for journal, book and author, and 100 for volume, issue and pages.
+        /// sizes: 255 for journal, book, title and author, and 100 for volume, issue and pages.
         /// </summary>
         public static void CreateProcedureToSaveParserResult(string connName, string outputTableName, 
             string srcKeyField, string pubTimeField, string journalNameField, string bookTitleField,
-            string authorField, string volumeField, string issueField, string pageField)
+            string titleField, string authorField, string volumeField, string issueField, string pageField)
         {
 
             string connString = ConfigurationManager.ConnectionStrings[connName].ConnectionString;
@@ -75,6 +75,13 @@ namespace DAL.ETL
             tableCols.Add(new TableColumn()
             {
                 ColumnName = bookTitleField,
+                DbType = SqlDbType.VarChar,
+                Size = 255
+            });
+
+            tableCols.Add(new TableColumn()
+            {
+                ColumnName = titleField,
                 DbType = SqlDbType.VarChar,
                 Size = 255
             });
