@@ -32,8 +32,16 @@ namespace DAL.ETL
             cmdText.CommandText = sql;
             // CloseConnection ties the connection to the reader. The connection stays open until
             // the caller closes or disposes the returned reader, so the caller owns that cleanup.
-            SqlDataReader reader = cmdText.ExecuteReader(CommandBehavior.CloseConnection);
-            return reader;
+            try
+            {
+                SqlDataReader reader = cmdText.ExecuteReader(CommandBehavior.CloseConnection);
+                return reader;
+            }
+            catch
+            {
+                connection.Dispose();
+                throw;
+            }
         }
 
         /// <summary>
