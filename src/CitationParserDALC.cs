@@ -15,7 +15,7 @@ namespace DAL.ETL
         /// The create and save methods both use this one name, so the procedure that
         /// SaveParserResult calls is the one CreateProcedureToSaveParserResult builds.
         /// </summary>
-        private const string SaveResultProcudureName = "CitationParserResultInsert";
+        private const string SaveResultProcedureName = "CitationParserResultInsert";
 
         /// <param name="connName">data source</param>
         public static IDataReader GetCitationText(string connName, string sql)
@@ -125,8 +125,8 @@ namespace DAL.ETL
             // Each TableColumn becomes a procedure parameter for the output table in schema dbo.
             // The field names passed here must match the names later given to SaveParserResult.
             string sql = StoredProcUtil.CreateStoredProcedureStatementForInsert(
-                DataProviderType.SqlServer, SaveResultProcudureName, "dbo", outputTableName, tableCols.ToArray());
-            DbUtil.NewStoredProc(connString, SaveResultProcudureName, sql);
+                DataProviderType.SqlServer, SaveResultProcedureName, "dbo", outputTableName, tableCols.ToArray());
+            DbUtil.NewStoredProc(connString, SaveResultProcedureName, sql);
         }
 
         /// <summary>
@@ -153,7 +153,7 @@ namespace DAL.ETL
 
                 SqlCommand cmd = connection.CreateCommand();
                 cmd.CommandType = CommandType.StoredProcedure;
-                cmd.CommandText = SaveResultProcudureName;
+                cmd.CommandText = SaveResultProcedureName;
 
                 cmd.Parameters.Clear();
                 cmd.Parameters.AddWithValue(srcKeyField, srcKey);
