@@ -34,8 +34,7 @@ namespace DAL.ETL
             // the caller closes or disposes the returned reader, so the caller owns that cleanup.
             try
             {
-                SqlDataReader reader = cmdText.ExecuteReader(CommandBehavior.CloseConnection);
-                return reader;
+                return cmdText.ExecuteReader(CommandBehavior.CloseConnection);
             }
             catch
             {

@@ -2,7 +2,6 @@
 // project calls, storing the data in SQLite. The database that the connection string's Initial Catalog
 // names is the file <name>.db in the working directory; dbo is its one schema. A stored procedure is
 // kept as its name and body in the table StoredProcedures of that file, and a call runs the body.
-global using SqlDataReader = Microsoft.Data.Sqlite.SqliteDataReader;
 
 using System;
 using System.Data;
